@@ -1,6 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Net;
+using System.Text;
+using System.Web.Script.Serialization;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.OpenSsl;
+using Org.BouncyCastle.Security;
 using Rhino;
 
 namespace PrilaVan
@@ -158,6 +167,185 @@ namespace PrilaVan
             // Exceptions from subscribers are swallowed so one failing handler cannot break the
             // language switch.
             try { if (Degisti != null) Degisti(); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// Ortak hesap modülü: ürünün lisans dosyasını okuyup yayıncı anahtarıyla doğrular, giriş ve
+    /// çıkışı yapar, durumu eklentiye ve betiklere bildirir.
+    /// </summary>
+    public static class Lisans
+    {
+        internal static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
+        internal static UrunAyari Ayar = new UrunAyari();
+        private static bool baslatildi;
+        private static Dictionary<string, object> lisans;   // doğrulanmış lisans içeriği; yoksa null
+        private static HesapPenceresi pencere;
+
+        public static void Kur(UrunAyari ayar)
+        {
+            if (string.IsNullOrEmpty(ayar.EklentiKlasoru))
+                ayar.EklentiKlasoru = Path.GetDirectoryName(typeof(Lisans).Assembly.Location);
+            Ayar = ayar;
+        }
+
+        /// <summary>Lisans dosyasını yeniden okur; ilk çağrı sessiz güncelleme denetimini de başlatır.</summary>
+        public static void Baslat()
+        {
+            lisans = Dogrula(File.Exists(Dosya) ? File.ReadAllText(Dosya) : "");
+            if (baslatildi) return;
+            baslatildi = true;
+            Guncelleme.DenetleAsync(Guncelleme.KurulumTuru == "rhi", false);
+        }
+
+        public static bool Zorunlu { get { return Ayar.Zorunlu; } }
+
+        public static bool Giris { get { return lisans != null; } }
+
+        /// <summary>Abonelik bitince Demo'ya döner.</summary>
+        public static bool Ucretli
+        {
+            get
+            {
+                DateTime bitis;
+                return Giris && Equals(lisans["ucretli"], true) && (Alan("bitis") == ""
+                    || DateTime.TryParseExact(Alan("bitis"), "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out bitis)
+                    && bitis >= DateTime.Today);
+            }
+        }
+
+        public static string Kademe { get { return Ucretli ? Alan("kademe").ToLowerInvariant() : ""; } }
+
+        public static string Seviye { get { return Ucretli ? Alan("seviye") : ""; } }
+
+        internal static string Alan(string ad)
+        {
+            object deger;
+            return lisans != null && lisans.TryGetValue(ad, out deger) && deger != null ? deger.ToString() : "";
+        }
+
+        private static string Dosya
+        {
+            get
+            {
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+                    "BOOL", "prilavan", Ayar.Urun + ".lisans");
+            }
+        }
+
+        /// <summary>Yayıncı adresi; PRILAVAN_SUNUCU ortam değişkeni başka bir adres verebilir.</summary>
+        internal static string Sunucu
+        {
+            get
+            {
+                string adres = Environment.GetEnvironmentVariable("PRILAVAN_SUNUCU");
+                if (string.IsNullOrEmpty(adres)) adres = Ayar.YayinciUrl;
+                return adres.EndsWith("/") ? adres : adres + "/";
+            }
+        }
+
+        /// <summary>
+        /// Giriş cevabı {"lisans", "imza"}: imza, lisans içeriğinin SHA256withRSA imzasıdır. İmza,
+        /// ürün ve bu bilgisayar tutmazsa null döner.
+        /// </summary>
+        internal static Dictionary<string, object> Dogrula(string metin)
+        {
+            try
+            {
+                var cevap = Json.Deserialize<Dictionary<string, object>>(metin);
+                byte[] icerik = Convert.FromBase64String((string)cevap["lisans"]);
+                byte[] imza = Convert.FromBase64String((string)cevap["imza"]);
+                var anahtar = (AsymmetricKeyParameter)new PemReader(new StringReader(Ayar.AcikAnahtar)).ReadObject();
+                ISigner dogrulayici = SignerUtilities.GetSigner("SHA256withRSA");
+                dogrulayici.Init(false, anahtar);
+                dogrulayici.BlockUpdate(icerik, 0, icerik.Length);
+                if (!dogrulayici.VerifySignature(imza)) return null;
+                var yuk = Json.Deserialize<Dictionary<string, object>>(Encoding.UTF8.GetString(icerik));
+                if ((string)yuk["urun"] != Ayar.Urun || (string)yuk["makine"] != Environment.MachineName) return null;
+                return yuk;
+            }
+            catch { return null; }
+        }
+
+        /// <summary>Sunucuya giriş yapar; başarıda null, değilse gösterilecek hata metnini döner.</summary>
+        internal static string GirisYap(string eposta, string sifre)
+        {
+            if (eposta.Trim() == "" || sifre == "")
+                return Dil.T("E-posta ve şifre gerekli.", "E-mail and password are required.");
+            string hata;
+            try
+            {
+                using (var istemci = new WebClient())
+                {
+                    byte[] cevap = istemci.UploadValues(Sunucu + "api/giris", new NameValueCollection
+                    {
+                        { "urun", Ayar.Urun }, { "eposta", eposta.Trim() }, { "sifre", sifre }, { "makine", Environment.MachineName }
+                    });
+                    string metin = Encoding.UTF8.GetString(cevap);
+                    if (Dogrula(metin) != null)
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(Dosya));
+                        File.WriteAllText(Dosya, metin);
+                        Baslat();
+                        return null;
+                    }
+                    hata = Dil.T("Sunucunun verdiği lisans doğrulanamadı.", "The licence from the server could not be verified.");
+                }
+            }
+            catch (WebException ex)
+            {
+                hata = ex.Message;
+                if (ex.Response != null)
+                    try
+                    {
+                        using (var okuyucu = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8))
+                            hata = (string)Json.Deserialize<Dictionary<string, object>>(okuyucu.ReadToEnd())["hata"];
+                    }
+                    catch { }
+            }
+            RhinoApp.WriteLine(Ayar.Ad + ": " + Dil.T("giriş yapılamadı: ", "sign-in failed: ") + hata);
+            return hata;
+        }
+
+        internal static void Cikis()
+        {
+            if (File.Exists(Dosya)) File.Delete(Dosya);
+            Baslat();
+        }
+
+        /// <summary>Betiklerin okuduğu durum: tek bir JSON nesnesi.</summary>
+        public static string DurumJson()
+        {
+            return Json.Serialize(new Dictionary<string, object>
+            {
+                { "urun", Ayar.Urun }, { "ad", Ayar.Ad }, { "surum", Ayar.Surum }, { "zorunlu", Zorunlu },
+                { "giris", Giris }, { "ucretli", Ucretli }, { "kademe", Kademe }, { "seviye", Seviye },
+                { "eposta", Alan("eposta") }, { "bitis", Alan("bitis") }, { "dil", Dil.Kod }, { "guncelleme", Guncelleme.Sonuc }
+            });
+        }
+
+        /// <summary>Hesap penceresini açar; açıksa öne getirir.</summary>
+        public static void HesapPenceresi()
+        {
+            if (pencere == null || pencere.IsDisposed)
+                pencere = new HesapPenceresi();
+            pencere.Show();
+            pencere.Activate();
+        }
+
+        /// <summary>Açık pencereyi, durumu değiştiren bir olaydan sonra yeniden kurar.</summary>
+        internal static void PencereyiYenile()
+        {
+            HesapPenceresi p = pencere;
+            if (p != null && !p.IsDisposed && p.IsHandleCreated)
+                p.BeginInvoke(new Action(p.Olustur));
+        }
+
+        /// <summary>Adresi tarayıcıda açar; açamazsa komut satırına yazar.</summary>
+        public static void TarayiciAc(string url)
+        {
+            try { Process.Start(url); }
+            catch { RhinoApp.WriteLine(Dil.T("Tarayıcı açılamadı; adres: {0}", "Could not open a browser; address: {0}"), url); }
         }
     }
 }
