@@ -83,6 +83,7 @@ namespace PrilaVan
             Yazi(en ? a.SorumlulukEn : a.Sorumluluk);
             Yazi("© " + a.TelifYili + " " + a.Yayinci);
             panel.ResumeLayout();
+            panel.Invalidate(true);
         }
 
         private Label Yazi(string metin, bool baslik = false)
