@@ -31,11 +31,6 @@ namespace PrilaVan
 
         internal void Olustur()
         {
-            if (InvokeRequired)
-            {
-                BeginInvoke(new Action(Olustur));
-                return;
-            }
             UrunAyari a = Lisans.Ayar;
             bool en = Dil.En;
             panel.SuspendLayout();
