@@ -168,8 +168,7 @@ namespace Rhino.Commands
     [AttributeUsage(AttributeTargets.Class)]
     public class CommandStyleAttribute : Attribute
     {
-        public CommandStyleAttribute(Style styles) { Styles = styles; }
-        public Style Styles { get; private set; }
+        public CommandStyleAttribute(Style styles) { }
     }
 
     public abstract class Command
