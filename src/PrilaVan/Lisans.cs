@@ -208,7 +208,7 @@ namespace PrilaVan
             get
             {
                 DateTime bitis;
-                return Giris && Equals(lisans["ucretli"], true) && (Alan("bitis") == ""
+                return Alan("ucretli") == bool.TrueString && (Alan("bitis") == ""
                     || DateTime.TryParseExact(Alan("bitis"), "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out bitis)
                     && bitis >= DateTime.Today);
             }
